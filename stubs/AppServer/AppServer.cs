@@ -103,7 +103,7 @@ namespace AppServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("ProgramLogin", pDataIN);
+            Call("ProgramLogin", (object)pDataIN);
             string name = pDataIN != null && pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
             if (name == "")
             {
@@ -119,7 +119,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Call("Generic", pDataIN);
+            Call("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -143,18 +143,18 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Call("GenerarRMT", pDataIN);
+            Call("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Call("AsignaEmpresa", pDataIN);
+            Call("AsignaEmpresa", (object)pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("EjecutarSQL", pDataIN);
+            Call("EjecutarSQL", (object)pDataIN);
             string statement = pDataIN.Length > 0 ? Convert.ToString(pDataIN[0]) : "";
             if (statement == "")
             {
