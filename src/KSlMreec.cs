@@ -134,9 +134,10 @@ namespace KSlMreecBD
             }
             catch (TimeoutException texc)
             {
+                // The server may already have applied the delta, so it is not sent again; the
+                // channel is rebuilt and the caller is told to log in again.
                 InicializaServer();
-                Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return Result == null ? DBNull.Value : Result;
+                throw new COMException(texc.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -226,8 +227,8 @@ namespace KSlMreecBD
             }
             catch (TimeoutException texc)
             {
-                // Unlike the read and update calls, a timeout here is not retried; the caller is
-                // told to log in again.
+                // Unlike the read call, a timeout here is not retried; the caller is told to log in
+                // again.
                 throw new COMException(texc.GetType().FullName + Message);
             }
             catch (Exception ex)
@@ -555,8 +556,9 @@ namespace KSlMreecBD
         }
 
         /// <summary>
-        /// SQL runs are retried after both connection loss and timeout; a timed-out statement may
-        /// already have run on the server when it is sent again.
+        /// SQL runs are retried after a connection loss; a timed-out statement may already have run
+        /// on the server, so after a timeout the channel is rebuilt but the statement is not sent
+        /// again.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -588,10 +590,7 @@ namespace KSlMreecBD
             catch (TimeoutException texc)
             {
                 InicializaServer();
-                marData = (object[])pDataIN;
-                iRes = com.EjecutarSQL(marData, out pDataot, out pStError);
-                pDataOUT = pDataot;
-                return iRes;
+                throw new COMException(texc.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

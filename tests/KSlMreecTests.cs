@@ -181,9 +181,18 @@ namespace KSlMreecBD.Tests
             server.AS_GetRecords("Compras", -1, out recsOut, 0, "SELECT", ref parameters, ref ownerData);
             Assert.Equal("SELECT", ownerData);
 
+            // A timed-out update or statement may already have run: the session is rebuilt, but
+            // neither is sent again.
             Restart();
-            Assert.Equal(0, server.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error));
-            Assert.Equal(new object[] { "SELECT 2" }, (object[])dataOut);
+            int errorCount;
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(
+                () => server.AS_ApplyUpdates("Pagos", new byte[] { 5 }, -1, out errorCount, ref ownerData)).Message);
+            Assert.DoesNotContain("Pagos", ((string)server.AS_GetProviderNames()).Split(','));
+
+            Restart();
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(
+                () => server.EjecutarSQL(new object[] { "SELECT 2" }, out dataOut, out error)).Message);
+            Assert.False(Recorded("ana EjecutarSQL [SELECT 2]"));
 
             Restart();
             Assert.Equal(0, server.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
