@@ -72,8 +72,10 @@ namespace KSlMreecBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The previous channel is not closed here, so every reconnect replaces it without
-            // Close or Abort.
+            // The previous channel, often faulted after a lost session, is aborted so that its
+            // connection is released before it is replaced.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             var wrapper = new ServiceWrapper<IKSlMreecWCF>(valueA, valueB);
             this.com = wrapper.Channel;
 
