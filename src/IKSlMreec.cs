@@ -11,7 +11,7 @@ namespace KSlMreecBD
     [Guid("9B4F8FD0-9485-4D5A-BBD6-9DB84E2AA197")]
     public interface IKSlMreec
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();

@@ -32,8 +32,8 @@ namespace KSlMreecBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        string g_valueA = null;
-        string g_valueB = null;
+        string g_host = null;
+        string g_port = null;
 
         /// <summary>
         /// Sent to the caller when a timeout or dropped connection cannot be retried, so the user
@@ -52,7 +52,7 @@ namespace KSlMreecBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // Only a result of 1 counts as failure here; ProgramLogin returns 0 on communication
             // or timeout errors, so a reconnect whose login itself fails that way does not throw
             // here, and the retried call that follows runs on the new channel.
@@ -68,15 +68,15 @@ namespace KSlMreecBD
         /// The values are stored before the channel is built, so InicializaServer can recreate it
         /// later with the same arguments.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             // The previous channel, often faulted after a lost session, is aborted so that its
             // connection is released before it is replaced.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            var wrapper = new ServiceWrapper<IKSlMreecWCF>(valueA, valueB);
+            var wrapper = new ServiceWrapper<IKSlMreecWCF>(host, port);
             this.com = wrapper.Channel;
 
         }
