@@ -76,8 +76,7 @@ namespace KSlMreecBD
             // connection is released before it is replaced.
             if (com != null)
                 ((IClientChannel)com).Abort();
-            var wrapper = new ServiceWrapper<IKSlMreecWCF>(host, port);
-            this.com = wrapper.Channel;
+            this.com = new ServiceWrapper<IKSlMreecWCF>(host, port).Channel;
 
         }
 
@@ -159,7 +158,7 @@ namespace KSlMreecBD
             object Result;
             // Non-array Params is wrapped in a one-element array because the contract takes
             // object[]; DBNull was already turned into "" above, so it ends up as [""].
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 s = (object[])Params;
             else
             {
@@ -508,9 +507,7 @@ namespace KSlMreecBD
             {
                 object[] m_datain = (object[])pDataIN;
 
-                int iResultado = com.GenerarRMT(m_datain);
-
-                return iResultado;
+                return com.GenerarRMT(m_datain);
             }
             catch (FaultException wcfFaultEx)
             {
