@@ -154,23 +154,23 @@ namespace KSlMreecBD
                 CommandText = "";
             if (Params is DBNull)
                 Params = "";
-            object[] s;
+            object[] marParams;
             object Result;
             // Non-array Params is wrapped in a one-element array because the contract takes
             // object[]; DBNull was already turned into "" above, so it ends up as [""].
             if (Params is object[])
-                s = (object[])Params;
+                marParams = (object[])Params;
             else
             {
-                s = new object[1];
-                s[0] = Params;
+                marParams = new object[1];
+                marParams[0] = Params;
             }
 
             try
             {
-                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref s, ref OwnerData);
+                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marParams, ref OwnerData);
                 // Params is reset to "" after the call, so the caller never receives the array the
-                // service sent back through ref s.
+                // service sent back through ref marParams.
                 Params = "";
                 return Result;
             }
@@ -181,14 +181,14 @@ namespace KSlMreecBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref s, ref OwnerData);
+                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marParams, ref OwnerData);
                 Params = "";
                 return Result;
             }
             catch (TimeoutException texc)
             {
                 InicializaServer();
-                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref s, ref OwnerData);
+                Result = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref marParams, ref OwnerData);
                 Params = "";
                 return Result;
             }
@@ -200,22 +200,22 @@ namespace KSlMreecBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] s;
+            object[] marData;
 
             // Anything that is neither DBNull nor object[] throws InvalidCastException here,
             // outside the try, and so reaches the caller unwrapped.
             if (!(Data is System.DBNull))
-                s = (object[])Data;
+                marData = (object[])Data;
             else
             {
-                s = new object[1];
-                s[0] = "";
+                marData = new object[1];
+                marData[0] = "";
             }
 
 
             try
             {
-                return com.AS_DataRequest(ProviderName, s);
+                return com.AS_DataRequest(ProviderName, marData);
             }
             catch (FaultException wcfFaultEx)
             {
@@ -224,7 +224,7 @@ namespace KSlMreecBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, s);
+                return com.AS_DataRequest(ProviderName, marData);
             }
             catch (TimeoutException texc)
             {
